@@ -136,7 +136,9 @@ public class Transform : Component
 
     // Unity turns about Z, then X, then Y, as yaw-pitch-roll does.
     private Matrix World => Matrix.CreateFromYawPitchRoll(Radians(localEulerAngles.y), Radians(localEulerAngles.x),
-        Radians(localEulerAngles.z)) * Matrix.CreateTranslation(localPosition) * (parent ? parent.World : Matrix.Identity);
+        Radians(localEulerAngles.z)) * Matrix.CreateTranslation(localPosition) * ParentWorld;
+
+    private Matrix ParentWorld => parent ? parent.World : Matrix.Identity;
 
     private static float Radians(float degrees) => degrees * MathF.PI / 180f;
 
@@ -145,7 +147,7 @@ public class Transform : Component
         get => World.Translation;
         set
         {
-            Matrix.Invert(parent ? parent.World : Matrix.Identity, out var toLocal);
+            Matrix.Invert(ParentWorld, out var toLocal);
             localPosition = System.Numerics.Vector3.Transform(value, toLocal);
         }
     }
