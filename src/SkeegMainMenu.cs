@@ -99,7 +99,7 @@ public class SkeegMainMenu : BaseUnityPlugin
 
     [HarmonyPatch(typeof(TruckMenuAnimated), "Start")]
     [HarmonyPrefix]
-    private static bool No____Dont___DoThat(TruckMenuAnimated __instance)
+    private static bool ReplaceTruckStart(TruckMenuAnimated __instance)
     {
         // The truck sits two levels below the start room, and the coroutine runs on the plugin
         // because the truck object is disabled next.
@@ -131,7 +131,7 @@ public class SkeegMainMenu : BaseUnityPlugin
     private static void InitializeSkeegs(Transform startRoom)
     {
         Logger.LogInfo("Initializing skeeg (and lobotomizing the truck animator)!!");
-        if (!startRoom.gameObject.TryGetComponent<StartRoom>(out var startroomeg))
+        if (!startRoom.gameObject.TryGetComponent<StartRoom>(out _))
         {
             Logger.LogWarning("Startroom doesnt have startroom component");
         }
@@ -139,26 +139,26 @@ public class SkeegMainMenu : BaseUnityPlugin
 
         DoSkeegMusic(Instance.eegNoises);
         DoCameraOverrides();
-        SetEnviornmentColor();
+        SetEnvironmentColor();
         
         // Find returns null if the child is missing, and reading gameObject then throws, so this
         // line must stay last.
-        var lobber = startRoom.Find("Lobby Landscape").gameObject;
+        var lobby = startRoom.Find("Lobby Landscape").gameObject;
 
         // you are NOT doing this !! !
-        lobber.SetActive(false);
+        lobby.SetActive(false);
     }
 
-    private static void LoadSkeegModel(GameObject skeeger, Transform startRoom)
+    private static void LoadSkeegModel(GameObject prefab, Transform startRoom)
     {
-        var eegInvasion = Instantiate(skeeger, startRoom);
+        var skeeg = Instantiate(prefab, startRoom);
 
         // This sets the world position, not a position relative to the start room.
-        eegInvasion.transform.position = Instance.assetPosition;
-        eegInvasion.name = Instance.gameobjectName;
+        skeeg.transform.position = Instance.assetPosition;
+        skeeg.name = Instance.gameobjectName;
         Logger.LogInfo("Skeeg initialized.");
 
-        TrySpinNestedSpeener(eegInvasion);
+        TrySpinNestedSpeener(skeeg);
     }
     
     /// <summary>
@@ -169,9 +169,9 @@ public class SkeegMainMenu : BaseUnityPlugin
     {
         try
         {
-            var skeeeeeeage = skeeg.transform.Find("Keedge").Find("Speener");
+            var speener = skeeg.transform.Find("Keedge").Find("Speener");
 
-            skeeeeeeage.gameObject.AddComponent<EegSpinner>().eegspinning = Instance.skeegahedronSpeenSpeed;
+            speener.gameObject.AddComponent<EegSpinner>().eegspinning = Instance.skeegahedronSpeenSpeed;
         }
         catch (System.Exception ex)
         {
@@ -210,7 +210,7 @@ public class SkeegMainMenu : BaseUnityPlugin
         // full turn every 12 seconds.
         parent.gameObject.AddComponent<EegSpinner>().eegspinning = Instance.playerSpeenSpeed;
     }
-    public static void SetEnviornmentColor()
+    public static void SetEnvironmentColor()
     {
         Logger.LogInfo("Doing enviornment overrides.");
 
@@ -254,7 +254,7 @@ public class SkeegMainMenu : BaseUnityPlugin
 
     [HarmonyPatch(typeof(MenuPageMain), nameof(MenuPageMain.ButtonSocialMarketing))]
     [HarmonyPrefix]
-    private static bool No____Dont___DoThat3()
+    private static bool ReplaceSocialButton()
     {
         Application.OpenURL("https://www.youtube.com/watch?v=wE4YL4Ehqhg");
         // Returning false replaces the button's own action with opening this link.
