@@ -27,13 +27,13 @@ public class SkeegMainMenu : BaseUnityPlugin
     public float skeegahedronSpeenSpeed = 45f;
     public static SkeegMainMenu Instance;
     internal new static ManualLogSource Logger = null!;
-    public Harmony Harmoneeg = null!;
+    public Harmony harmony = null!;
 
-    public AssetBundle eegs = null!;
+    public AssetBundle assetBundle = null!;
 
     public GameObject skeegAsset = null!;
 
-    public AudioClip eegNoises = null!;
+    public AudioClip skeegMusic = null!;
     private void Awake()
     {
         // A second copy removes itself so only one instance patches and loads the bundle.
@@ -48,7 +48,7 @@ public class SkeegMainMenu : BaseUnityPlugin
         
         Logger.LogInfo("Loading SkeegMainMenu.");
 
-        Harmoneeg = new Harmony("at.zendedex.SkeegMainMenu");
+        harmony = new Harmony("at.zendedex.SkeegMainMenu");
 
         try
         {
@@ -70,7 +70,7 @@ public class SkeegMainMenu : BaseUnityPlugin
 
         Logger.LogInfo("Patching..");
         // Patches are collected from the attributes on this class only.
-        Harmoneeg.PatchAll(typeof(SkeegMainMenu));
+        harmony.PatchAll(typeof(SkeegMainMenu));
 
         Logger.LogInfo("Plugin SkeegMainMenu is loaded!");
 
@@ -80,10 +80,10 @@ public class SkeegMainMenu : BaseUnityPlugin
     private void LoadAssetBundle(string bundlePath)
     {
         Logger.LogInfo("Loading AssetBundle from " + bundlePath + "..");
-        eegs = AssetBundle.LoadFromFile(bundlePath);
+        assetBundle = AssetBundle.LoadFromFile(bundlePath);
         
         Logger.LogInfo("AssetBundle loaded!");
-        var assetNames = eegs.GetAllAssetNames();
+        var assetNames = assetBundle.GetAllAssetNames();
         Logger.LogInfo($"found {assetNames.Length} assets");
         Logger.LogInfo("\n" + string.Join("\n", assetNames));
     }
@@ -92,8 +92,8 @@ public class SkeegMainMenu : BaseUnityPlugin
         Logger.LogInfo("Loading assets");
         // Missing assets give null rather than an exception, so these names must match the bundle
         // contents.
-        skeegAsset = eegs.LoadAsset<GameObject>("Skeeg");
-        eegNoises = eegs.LoadAsset<AudioClip>("SkeegMusic");
+        skeegAsset = assetBundle.LoadAsset<GameObject>("Skeeg");
+        skeegMusic = assetBundle.LoadAsset<AudioClip>("SkeegMusic");
         Logger.LogInfo("Loaded assets");
     }
 
@@ -137,7 +137,7 @@ public class SkeegMainMenu : BaseUnityPlugin
         }
         LoadSkeegModel(Instance.skeegAsset, startRoom);
 
-        DoSkeegMusic(Instance.eegNoises);
+        DoSkeegMusic(Instance.skeegMusic);
         DoCameraOverrides();
         SetEnvironmentColor();
         
@@ -171,7 +171,7 @@ public class SkeegMainMenu : BaseUnityPlugin
         {
             var speener = skeeg.transform.Find("Keedge").Find("Speener");
 
-            speener.gameObject.AddComponent<EegSpinner>().eegspinning = Instance.skeegahedronSpeenSpeed;
+            speener.gameObject.AddComponent<EegSpinner>().degreesPerSecond = Instance.skeegahedronSpeenSpeed;
         }
         catch (System.Exception ex)
         {
@@ -208,7 +208,7 @@ public class SkeegMainMenu : BaseUnityPlugin
 
         // Spinning the parent at -30 degrees per second orbits the camera around the model, one
         // full turn every 12 seconds.
-        parent.gameObject.AddComponent<EegSpinner>().eegspinning = Instance.playerSpeenSpeed;
+        parent.gameObject.AddComponent<EegSpinner>().degreesPerSecond = Instance.playerSpeenSpeed;
     }
     public static void SetEnvironmentColor()
     {
@@ -226,7 +226,7 @@ public class SkeegMainMenu : BaseUnityPlugin
 
     private static void DoSkeegMusic(AudioClip skeegMusic = null)
     {
-        skeegMusic ??= Instance.eegNoises;
+        skeegMusic ??= Instance.skeegMusic;
 
         Logger.LogInfo("Setting skeeg music");
 
