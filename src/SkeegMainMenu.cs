@@ -55,10 +55,10 @@ public class SkeegMainMenu : BaseUnityPlugin
             var location = Path.GetDirectoryName(Info.Location);
             // The bundle file is expected beside the plugin DLL, under the name in
             // assetBundleName.
-            LoadAssetBundle(Path.Join(location.AsSpan(), assetBundleName.AsSpan()));
+            LoadAssetBundle(Path.Join(location, assetBundleName));
             LoadAssetsFromBundle();
         }
-        catch (System.Exception ex)
+        catch (Exception ex)
         {
             Logger.LogError("Asset loading failed, Canceling loading mod.");
             Logger.LogError(ex);
@@ -173,12 +173,13 @@ public class SkeegMainMenu : BaseUnityPlugin
 
             speener.gameObject.AddComponent<EegSpinner>().degreesPerSecond = Instance.skeegahedronSpeenSpeed;
         }
-        catch (System.Exception ex)
+        catch (Exception ex)
         {
             Logger.LogWarning(
                 "You've changed the keeg assetbundle without keeping the spinner at \"asset/Keedge/Speener\"! this resulted in failing to put a eegspinner onto the speener element.");
             Logger.LogWarning(ex);
-        }}
+        }
+    }
     
     public static void DoCameraOverrides()
     {
